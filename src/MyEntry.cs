@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace CustomRenderer
+{
+    public class MyEntry : Entry
+    {
+    }
+}
