@@ -14,6 +14,7 @@ namespace CustomRenderer
         {
             InitializeComponent();
 
+            App.Current.Properties["JxcURL"] = "http://www.shop.example";
             string registerUrl = "http://www.shop.example/wap/Default.aspx";
             Navigation.PushAsync(new HybridWebViewPage(registerUrl));
         }
@@ -47,6 +48,7 @@ namespace CustomRenderer
             if (sPost.IndexOf("成功") > -1)
             {
                 Preferences.Set("key_SavePass", mySwitch.IsToggled.ToString());        //保存记住密码
+                App.Current.Properties["JxcURL"] = "http://" + postUrl;
 
                 string registerUrl = "http://" + postUrl + "/wap/Default.aspx?UserName=" + entryUser.Text.Trim() + "&UserPass=" + my.GetMD5(entryPass.Text.Trim()).ToLower();
                 Navigation.PushAsync(new HybridWebViewPage(registerUrl));
