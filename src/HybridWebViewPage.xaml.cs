@@ -102,7 +102,7 @@ namespace CustomRenderer
                 locator.DesiredAccuracy = 50;
                 var position = await locator.GetPositionAsync();
                 var fun = new Models.FunClass();
-                string URL = App.Current.Properties["JxcURL"]?.ToString() + "/api.asmx/SetUserGpsXY?CoName=" + Preferences.Get("key_CoName", "") + "&UserName=" + Preferences.Get("key_UserName", "") + "&Lng=" + position.Longitude.ToString() + "&Lat=" + position.Latitude.ToString();
+                string URL = App.Current.Properties["JxcURL"]?.ToString() + "/api.asmx/SetUserGpsXY?CoName=" + Preferences.Get("key_CoName", "") + "&UserName=" + Uri.EscapeDataString(Preferences.Get("key_UserName", "")) + "&Lng=" + position.Longitude.ToString() + "&Lat=" + position.Latitude.ToString();
                 
                 fun.Get(URL);
             }

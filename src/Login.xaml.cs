@@ -39,18 +39,19 @@ namespace CustomRenderer
             string postUrl = entryUrl.Text.Trim().Replace("http://", "").Replace("https://", "").Replace("/", "");
 
             Preferences.Set("key_UserName", entryUser.Text.Trim());   //保存最近登录的手机号
-            Preferences.Set("key_PassWrod", entryPass.Text.Trim());   //保存最近登录的密码
+            if (mySwitch.IsToggled)
+                SecureStorage.SetAsync("key_PassWrod", entryPass.Text.Trim());   //记住密码时保存最近登录的密码
 
             myActivity.IsRunning = true;
             var my = new FunClass();
-            string loginUrl = "http://" + postUrl + "/buyService.asmx/GetHyLogin?UserName=" + entryUser.Text.Trim() + "&UserPass=" + my.GetMD5(entryPass.Text.Trim()).ToLower();
+            string loginUrl = "http://" + postUrl + "/buyService.asmx/GetHyLogin?UserName=" + Uri.EscapeDataString(entryUser.Text.Trim()) + "&UserPass=" + my.GetMD5(entryPass.Text.Trim()).ToLower();
             string sPost = my.Get(loginUrl);
             if (sPost.IndexOf("成功") > -1)
             {
                 Preferences.Set("key_SavePass", mySwitch.IsToggled.ToString());        //保存记住密码
                 App.Current.Properties["JxcURL"] = "http://" + postUrl;
 
-                string registerUrl = "http://" + postUrl + "/wap/Default.aspx?UserName=" + entryUser.Text.Trim() + "&UserPass=" + my.GetMD5(entryPass.Text.Trim()).ToLower();
+                string registerUrl = "http://" + postUrl + "/wap/Default.aspx?UserName=" + Uri.EscapeDataString(entryUser.Text.Trim()) + "&UserPass=" + my.GetMD5(entryPass.Text.Trim()).ToLower();
                 Navigation.PushAsync(new HybridWebViewPage(registerUrl));
             }
             else

@@ -50,7 +50,9 @@ namespace CustomRenderer.Tests
             Assert.EndsWith($"[web] open http://{Domain}/wap/Default.aspx?UserName=ann&UserPass=e10adc3949ba59abbe56e057f20f883e\n[page] HybridWebViewPage\n", output);
             Assert.Equal("ann", Preferences.Get("key_UserName", null));
             Assert.Equal("False", Preferences.Get("key_SavePass", null));
+            Assert.Null(Preferences.Get("key_PassWrod", null));
             Assert.Equal("http://" + Domain, Phone.App.Properties["JxcURL"]);
+            Assert.EndsWith("[page] HybridWebViewPage\n", LogIn(Domain, "+8613800138000", "123456"));
         }
 
         [Fact]

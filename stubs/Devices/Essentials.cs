@@ -1,7 +1,9 @@
-// Stand-in for Xamarin.Essentials' Preferences and PhoneDialer: the served package's
-// netstandard build throws for both (their work is in its Android build).
+// Stand-in for Xamarin.Essentials' Preferences, SecureStorage (the phone's keystore) and
+// PhoneDialer: the served package's netstandard build throws for them (their work is in its
+// Android build).
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
 {
@@ -12,6 +14,17 @@ namespace Xamarin.Essentials
         public static void Set(string key, string value) => values[key] = value;
 
         public static string Get(string key, string defaultValue) => values.TryGetValue(key, out var value) ? value : defaultValue;
+    }
+
+    public static class SecureStorage
+    {
+        static readonly Dictionary<string, string> values = new Dictionary<string, string>();
+
+        public static Task SetAsync(string key, string value)
+        {
+            values[key] = value;
+            return Task.CompletedTask;
+        }
     }
 
     public static class PhoneDialer
