@@ -122,7 +122,7 @@ namespace CustomRenderer
             {
                 try
                 {
-                    Device.OpenUri(new Uri(_url));
+                    Device.OpenUri(new Uri(e.Url));
                     hybridWebView.GoBack();
                 }
                 catch (Exception ex) when (ex.Message.StartsWith("No Activity found to handle Intent", StringComparison.InvariantCulture))

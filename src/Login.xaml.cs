@@ -53,6 +53,7 @@ namespace CustomRenderer
 
                 string registerUrl = "http://" + postUrl + "/wap/Default.aspx?UserName=" + Uri.EscapeDataString(entryUser.Text.Trim()) + "&UserPass=" + my.GetMD5(entryPass.Text.Trim()).ToLower();
                 Navigation.PushAsync(new HybridWebViewPage(registerUrl));
+                myActivity.IsRunning = false;
             }
             else
             {
