@@ -65,8 +65,8 @@ namespace CustomRenderer
         }
         private async void GetQRCode()
         {
-            var options = new MobileBarcodeScanner();
-            var result = await options.Scan();
+            var scanner = new MobileBarcodeScanner();
+            var result = await scanner.Scan();
             if (result != null)
             {
                 hybridWebView.Eval("SetQRCode(" + JsonConvert.SerializeObject(result.Text.Trim()) + ")");
@@ -87,7 +87,7 @@ namespace CustomRenderer
                 {
                     XmlDocument xn = new XmlDocument();
                     xn.LoadXml(XY);
-                    string s = xn.DocumentElement.ChildNodes[0].Value.ToString();
+                    string s = xn.DocumentElement.ChildNodes[0].Value;
                     hybridWebView.Eval("SetLonLat(" + JsonConvert.SerializeObject(s) + ")");
                 }
             }
