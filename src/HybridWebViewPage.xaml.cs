@@ -80,9 +80,8 @@ namespace CustomRenderer
                 var locator = CrossGeolocator.Current;
                 locator.DesiredAccuracy = 50;
                 var position = await locator.GetPositionAsync();
-                var fun = new Models.FunClass();
                 string URL = App.Current.Properties["JxcURL"]?.ToString() + "/api.asmx/GetGpsToXY?Lng=" + position.Longitude.ToString() + "&Lat=" + position.Latitude.ToString();
-                string XY =  fun.Get(URL);
+                string XY =  Fun.Get(URL);
                 if (XY.IndexOf("</string>") > -1)
                 {
                     XmlDocument xn = new XmlDocument();
@@ -101,10 +100,9 @@ namespace CustomRenderer
                 var locator = CrossGeolocator.Current;
                 locator.DesiredAccuracy = 50;
                 var position = await locator.GetPositionAsync();
-                var fun = new Models.FunClass();
                 string URL = App.Current.Properties["JxcURL"]?.ToString() + "/api.asmx/SetUserGpsXY?CoName=" + Preferences.Get("key_CoName", "") + "&UserName=" + Uri.EscapeDataString(Preferences.Get("key_UserName", "")) + "&Lng=" + position.Longitude.ToString() + "&Lat=" + position.Latitude.ToString();
                 
-                fun.Get(URL);
+                Fun.Get(URL);
             }
             catch (Exception)
             {
@@ -117,8 +115,7 @@ namespace CustomRenderer
 
         void hybridWebView_Navigated(System.Object sender, Xamarin.Forms.WebNavigatedEventArgs e)
         {
-            var _url = e.Url.ToLower();
-            if (_url.StartsWith("https://m.amap.com", StringComparison.InvariantCultureIgnoreCase))
+            if (e.Url.StartsWith("https://m.amap.com", StringComparison.InvariantCultureIgnoreCase))
             {
                 try
                 {
@@ -133,7 +130,7 @@ namespace CustomRenderer
         }
         protected override bool OnBackButtonPressed()
         {
-            Device.BeginInvokeOnMainThread(async () =>
+            Device.BeginInvokeOnMainThread(() =>
             {
                 if (hybridWebView.CanGoBack)
                 {
